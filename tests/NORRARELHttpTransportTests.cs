@@ -51,9 +51,9 @@ namespace NORRAREL.Automation.AcceptData.Tests
             }
         }
 
-        private static void Fresh(bool checkWhiteList, List<ScanRuleThirdDto> rules = null)
+        private static void Fresh(bool checkWhiteList)
         {
-            NORRARELHttpTransport.Fresh(WriteNumbers(Numbers), Write(JsonConvert.SerializeObject(rules ?? Rules)));
+            NORRARELHttpTransport.Fresh(WriteNumbers(Numbers), Write(JsonConvert.SerializeObject(Rules)));
             typeof(NORRARELHttpTransport).GetField("isCheckWhiteList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, checkWhiteList);
         }
 
