@@ -9,15 +9,14 @@ namespace NORRAREL.Automation.AcceptData
 {
     /// <summary>
     /// Matches one scanned code against third-level barcode rules and maps the surviving rule to a
-    /// ScanResult; holds per-instance state, so one shared instance keeps growing ruleResult.
+    /// ScanResult; keeps the rules matched by the last CheckNorrarelRegularImpl call in ruleResult.
     /// </summary>
     public class ScanCodeServiceImpl:IScanCodeService
     {
         #region 条码命中规则
 
         /// <summary>
-        /// Keyed by rule object; adding the same rule twice throws, so calling
-        /// CheckNorrarelRegularImpl again with an overlapping rule list fails.
+        /// Keyed by rule object; cleared at the start of each CheckNorrarelRegularImpl call.
         /// </summary>
         private Dictionary<ScanRuleThirdDto, int> ruleResult = new Dictionary<ScanRuleThirdDto, int>();
 
@@ -39,9 +38,8 @@ namespace NORRAREL.Automation.AcceptData
         //验证多个条码规则 筛选出来的规则高命中的有填入前缀后缀的情况有先取最高的倒数第5条
         public string CheckNorrarelRegularImpl(string code, List<ScanRuleThirdDto> regularList)
         {
-            // A null regularList gives null for Count, which is not 0, so null passes this guard
-            // and the foreach throws.
-            if (string.IsNullOrEmpty(code) || regularList?.Count == 0)
+            ruleResult.Clear();
+            if (string.IsNullOrEmpty(code) || regularList == null || regularList.Count == 0)
             {
                 return null;
             }
@@ -102,7 +100,7 @@ namespace NORRAREL.Automation.AcceptData
         /// </summary>
         public ScanResult checkCode(string barCode, List<ScanRuleThirdDto> scanlist)
         {
-            if (string.IsNullOrEmpty(barCode) || scanlist?.Count == 0)
+            if (string.IsNullOrEmpty(barCode) || scanlist == null || scanlist.Count == 0)
             {
                 return null;
             }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using NORRAREL.Automation.AcceptData;
 using Xunit;
@@ -30,6 +29,7 @@ namespace NORRAREL.Automation.AcceptData.Tests
             Assert.Null(Check("012345678901", Rule("CODE0001", 12)));
             Assert.Null(Check("A12345678901", Rule("CODE0001", 12)));
             Assert.Equal("CODE0001", Check("112345678901", Rule("CODE0001", 12)));
+            Assert.Null(new ScanCodeServiceImpl().checkCode("112345678901", null));
         }
 
         [Fact]
@@ -44,12 +44,13 @@ namespace NORRAREL.Automation.AcceptData.Tests
         }
 
         [Fact]
-        public void CheckNorrarelRegularImplRecordsMatchesAndThrowsOnSecondRecord()
+        public void CheckNorrarelRegularImplTakesTheSameRuleAgainAndNoRules()
         {
             var service = new ScanCodeServiceImpl();
             var rules = new List<ScanRuleThirdDto> { Rule("CODE0001", 12) };
             Assert.Null(service.CheckNorrarelRegularImpl("112345678901", rules));
-            Assert.Throws<ArgumentException>(() => service.CheckNorrarelRegularImpl("112345678901", rules));
+            Assert.Null(service.CheckNorrarelRegularImpl("112345678901", rules));
+            Assert.Null(service.CheckNorrarelRegularImpl("112345678901", null));
         }
     }
 }
