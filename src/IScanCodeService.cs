@@ -7,6 +7,6 @@ namespace NORRAREL.Automation.AcceptData
         /// <summary>
         /// Checks one scanned code against the supplied rules and returns the outcome.
         /// </summary>
-        ScanResult checkCode(string paramString, List<ScanRuleThirdDto> paramList);
+        ScanResult checkCode(string barCode, List<ScanRuleThirdDto> scanlist);
     }
 }

@@ -45,7 +45,7 @@ namespace NORRAREL.Automation.AcceptData
             }
             foreach (var regular in regularList)//第一轮
             {
-                nMatchConunt = 0;
+                nMatchCount = 0;
                 // scanLength is nullable; a null length never equals code.Length, so such rules
                 // never match.
                 if (!(code.Length == regular.scanLength && checkbarCodeExpression(code, regular.regularExpression) && checkFirstRuleIds.Contains(regular.firstRuleId)))
@@ -54,9 +54,9 @@ namespace NORRAREL.Automation.AcceptData
                 }
                 var isMatchPrefix = checkPrefix(code, regular.prefix);
                 var isMatchPostfix = checkPostfix(code, regular.postfix);
-                var isMatchSeparativeSign = chechSeparativeSign(code, regular.separativeSign);
-                var isMatchParaphNum = checkParagraphNum(code, regular.paragraphNum, regular.separativeSign);//这个只有貌似邮政会使用
-                if (!(isMatchPrefix && isMatchPostfix && isMatchSeparativeSign && isMatchParaphNum))
+                var isMatchSeparativeSign = checkSeparativeSign(code, regular.separativeSign);
+                var isMatchParagraphNum = checkParagraphNum(code, regular.paragraphNum, regular.separativeSign);//这个只有貌似邮政会使用
+                if (!(isMatchPrefix && isMatchPostfix && isMatchSeparativeSign && isMatchParagraphNum))
                 {
                     continue;
                 }
@@ -113,9 +113,9 @@ namespace NORRAREL.Automation.AcceptData
                 }
                 var isMatchPrefix = checkPrefix(barCode, third.prefix);
                 var isMatchPostfix = checkPostfix(barCode, third.postfix);
-                var isMatchSeparativeSign = chechSeparativeSign(barCode, third.separativeSign);
-                var isMatchParaphNum = checkParagraphNum(barCode, third.paragraphNum, third.separativeSign);
-                if (!(isMatchPrefix && isMatchPostfix && isMatchSeparativeSign && isMatchParaphNum))
+                var isMatchSeparativeSign = checkSeparativeSign(barCode, third.separativeSign);
+                var isMatchParagraphNum = checkParagraphNum(barCode, third.paragraphNum, third.separativeSign);
+                if (!(isMatchPrefix && isMatchPostfix && isMatchSeparativeSign && isMatchParagraphNum))
                 {
                     continue;
                 }
@@ -303,7 +303,7 @@ namespace NORRAREL.Automation.AcceptData
             }
             return barCode.StartsWith(prefix);
         }
-        private bool chechSeparativeSign(string barCode, string separativeSign)
+        private bool checkSeparativeSign(string barCode, string separativeSign)
         {
             if (string.IsNullOrEmpty(separativeSign))
             {
@@ -347,7 +347,7 @@ namespace NORRAREL.Automation.AcceptData
         const string third_level_key = "c";
         const string fourth_level_key = "d";
         const string fifth_level_key = "e";
-        int nMatchConunt = 0;
+        int nMatchCount = 0;
         #endregion
     }
 }
