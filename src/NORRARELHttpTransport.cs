@@ -43,14 +43,14 @@ namespace NORRAREL.Automation.AcceptData
                     };
                 }
 
-                var listBefor = new List<RegularCheckResult>();
+                var listBefore = new List<RegularCheckResult>();
                 var listAfter = new List<RegularCheckResult>();
                 var listAfter2 = new List<RegularCheckResult>();
 
                 // Sorted by code so SequenceEqual below compares two lists in the same order.
-                listBefor = CheckNorrarelRegular(codes).OrderBy(t => t.Code).ToList();
+                listBefore = CheckNorrarelRegular(codes).OrderBy(t => t.Code).ToList();
 
-                if (listBefor == null || listBefor.Count() == 0)
+                if (listBefore == null || listBefore.Count() == 0)
                 {
                     return new CheckResult()
                     {
@@ -61,13 +61,13 @@ namespace NORRAREL.Automation.AcceptData
 
                 if (!isCheckWhiteList)
                 {
-                    if (listBefor.Count == 1)
+                    if (listBefore.Count == 1)
                     {
                         return new CheckResult()
                         {
                             ResultCode = "200",
-                            Info = listBefor.First().Code,
-                            Type = listBefor.First().TypeCode
+                            Info = listBefore.First().Code,
+                            Type = listBefore.First().TypeCode
                         };
                     }
                     else
@@ -75,18 +75,18 @@ namespace NORRAREL.Automation.AcceptData
                         return new CheckResult()
                         {
                             ResultCode = "404",
-                            Info = "多条码:" + string.Join(",", listBefor.Select(item => item.Code))
+                            Info = "多条码:" + string.Join(",", listBefore.Select(item => item.Code))
                         };
                     }
                 }
                 else
                 {
-                    listAfter = CheckSpecial(listBefor).OrderBy(t => t.Code).ToList();
+                    listAfter = CheckSpecial(listBefore).OrderBy(t => t.Code).ToList();
 
                     // Equality on RegularCheckResult uses Code only. When every regular match is
                     // also a special-prefix match, the special list is final and must hold one
                     // code.
-                    if (listBefor.SequenceEqual(listAfter))
+                    if (listBefore.SequenceEqual(listAfter))
                     {
                         if (listAfter.Count == 1)
                         {
@@ -109,7 +109,7 @@ namespace NORRAREL.Automation.AcceptData
 
                     // Only codes that failed the special-prefix check are tried against the number
                     // ranges; a single range hit wins over special matches.
-                    listAfter2 = CheckWileList(listBefor.Except(listAfter).ToList()).OrderBy(t => t.Code).ToList();
+                    listAfter2 = CheckWhiteList(listBefore.Except(listAfter).ToList()).OrderBy(t => t.Code).ToList();
 
                     if (listAfter2.Count == 1)
                     {
@@ -191,7 +191,7 @@ namespace NORRAREL.Automation.AcceptData
             return list;
         }
 
-        private static List<RegularCheckResult> CheckWileList(List<RegularCheckResult> codes)
+        private static List<RegularCheckResult> CheckWhiteList(List<RegularCheckResult> codes)
         {
             ResultFile cacheData = common.CacheHelper.Read("NORRARELNumber") as ResultFile;
             // Returns nothing unless at least one range entry of a kind other than 3 exists.
