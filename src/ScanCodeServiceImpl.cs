@@ -161,23 +161,17 @@ namespace NORRAREL.Automation.AcceptData
             {
                 return null;
             }
-            var newScanRule = new List<ScanRuleThirdDto>();
-            foreach (var rule in listScanRule)
-            {
-                newScanRule.Add(rule);
-            }
-             
             var scan = new ScanResult();
             // One match maps directly; several go to the prefix-length tie break.
-            if (newScanRule.Count() > 1)
+            if (listScanRule.Count() > 1)
             {
-                scan = dealWithManyScanRule(barCode, newScanRule);
+                scan = dealWithManyScanRule(barCode, listScanRule);
             }
-            else if (newScanRule.Count() == 1)
+            else if (listScanRule.Count() == 1)
             {
-                scan = getScanResult(newScanRule.FirstOrDefault());
+                scan = getScanResult(listScanRule.FirstOrDefault());
             }
-            if (newScanRule == null || newScanRule.Count == 0)
+            if (listScanRule == null || listScanRule.Count == 0)
             {
                 return null;
             }
